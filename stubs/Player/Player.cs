@@ -83,10 +83,11 @@ public static class Player {
         cells.RemoveAll(c => c.position.z > near + 0.25f);
         Move sponge = UnityEngine.Object.FindObjectOfType<Move>();
         if (sponge != null) cells.Add((sponge.transform.position, 'O'));
-        int x0 = cells.Min(c => Mathf.RoundToInt(c.position.x)), y0 = cells.Min(c => Mathf.RoundToInt(c.position.y));
-        char[][] rows = Enumerable.Range(0, cells.Max(c => Mathf.RoundToInt(c.position.y)) - y0 + 1).Select(r => new string(' ', cells.Max(c => Mathf.RoundToInt(c.position.x)) - x0 + 1).ToCharArray()).ToArray();
-        foreach (var c in cells) rows[Mathf.RoundToInt(c.position.y) - y0][Mathf.RoundToInt(c.position.x) - x0] = c.c;
+        var face = new Dictionary<(int x, int y), char>();
+        foreach (var c in cells) face[(Mathf.RoundToInt(c.position.x), Mathf.RoundToInt(c.position.y))] = c.c;
+        int x0 = face.Keys.Min(k => k.x), x1 = face.Keys.Max(k => k.x), y0 = face.Keys.Min(k => k.y), y1 = face.Keys.Max(k => k.y);
+        var rows = Enumerable.Range(y0, y1 - y0 + 1).Reverse().Select(y => new string(Enumerable.Range(x0, x1 - x0 + 1).Select(x => face.GetValueOrDefault((x, y), ' ')).ToArray()));
         string shown = string.Join(" ", Enumerable.Range(0, 4).Where(i => manager.Canvas.transform.GetChild(i).gameObject.activeSelf));
-        return manager.levelText.text + "   canvas children shown: " + shown + "\n" + string.Join("\n", rows.Reverse().Select(r => new string(r))) + "\n";
+        return manager.levelText.text + "   canvas children shown: " + shown + "\n" + string.Join("\n", rows) + "\n";
     }
 }
