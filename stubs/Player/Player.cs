@@ -38,6 +38,7 @@ public static class Player {
         manager.spongeIns = Engine.Asset(sponge);
         manager.path = Engine.Asset(path);
         manager.obstacles = Engine.Asset(Shape("Obstacle", "obstacles", new Vector3(1, 1, 1)));
+        manager.obstacles.layer = 8;
         manager.Canvas = canvas;
         manager.ground = new GameObject("ground");
         manager.palette = new[] { new Color(1, 0.3f, 0.3f), new Color(0.3f, 1, 0.3f), new Color(0.3f, 0.3f, 1), new Color(1, 1, 0.3f) };

@@ -106,10 +106,11 @@ namespace UnityEngine {
     }
 
     public static class Physics {
-        public static bool Raycast (Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) {
+        public static bool Raycast (Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) {
             hitInfo = new RaycastHit();
             direction = direction * (1 / direction.magnitude);
             foreach (var (c, centre) in Engine.Colliders()) {
+                if ((layerMask & 1 << c.gameObject.layer) == 0) continue;
                 Vector3 half = c.size * 0.5f;
                 if (Engine.Overlap(origin - centre, half)) continue;
                 float near = 0, far = maxDistance;

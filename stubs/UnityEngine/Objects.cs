@@ -21,7 +21,7 @@ namespace UnityEngine {
         }
 
         static GameObject Copy (GameObject original) {
-            GameObject g = new GameObject(original.name + "(Clone)") { tag = original.tag, activeSelf = original.activeSelf };
+            GameObject g = new GameObject(original.name + "(Clone)") { tag = original.tag, layer = original.layer, activeSelf = original.activeSelf };
             foreach (Component c in original.components) if (!(c is Transform)) g.components.Add(c.Clone(g));
             foreach (Transform child in original.transform.children) {
                 Transform t = Copy(child.gameObject).transform;
@@ -35,6 +35,7 @@ namespace UnityEngine {
 
     public class GameObject : Object {
         public string tag = "Untagged";
+        public int layer;
         public bool activeSelf = true;
         public Transform transform;
         internal List<Component> components = new List<Component>();

@@ -109,7 +109,7 @@ public class Move : MonoBehaviour{
         }
     }
      void MoveBall(Vector3 dir, Vector3 add, Vector3 pos) {
-        if (Physics.Raycast (transform.position + new Vector3(0, 0, 0.2f), dir, out hit, layerMask)) {
+        if (Physics.Raycast (transform.position + new Vector3(0, 0, 0.2f), dir, out hit, Mathf.Infinity, layerMask)) {
             if(hit.collider.CompareTag("obstacles")) {
                 gManager.sound.Play();
                 desiredPos = hit.collider.transform.position + add;
