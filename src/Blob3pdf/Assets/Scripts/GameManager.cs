@@ -178,7 +178,7 @@ public class GameManager : MonoBehaviour {
 
         pos = new Vector3(i, j, 0);
         gridArray[i, j] = 1;
-        sponge[k] = Instantiate (spongeIns, pos + new Vector3(0, 0, -0.5f), Quaternion.identity) as GameObject;
+        sponge[k] = Instantiate (spongeIns, pos + new Vector3(0, 0, -0.5f), Quaternion.identity);
         sponge[k].GetComponent<Move>().k = k;
         sponge[k].transform.parent = car.transform;
         sponge[k].SetActive(false);
@@ -198,14 +198,14 @@ public class GameManager : MonoBehaviour {
                 }
                 if(gridArray[i, j] == 1) {
                     gridArray[i, j] = 3;
-                    GameObject currPath = Instantiate (path, new Vector3(i, j, 0), Quaternion.identity) as GameObject;
+                    GameObject currPath = Instantiate (path, new Vector3(i, j, 0), Quaternion.identity);
                     currPath.transform.parent = car.transform;
                     pathCount[k - 1]++;
                     currPath.GetComponent<Path>().i = k - 1;
                 }
                 if(gridArray[i, j] == 2) {
                     gridArray[i, j] = 4;
-                    GameObject currObs = Instantiate (obstacles, new Vector3(i, j, 0), Quaternion.identity) as GameObject;
+                    GameObject currObs = Instantiate (obstacles, new Vector3(i, j, 0), Quaternion.identity);
                     currObs.transform.parent = car.transform;
                 }
             }
@@ -217,7 +217,7 @@ public class GameManager : MonoBehaviour {
         for(int i = 0; i < grid.x; i++) {
             for(int j = 0; j < grid.y; j++) {
                 gridArray[i, j] = 2;
-                GameObject currObs = Instantiate (obstacles, new Vector3(i, j, 0), Quaternion.identity) as GameObject;
+                GameObject currObs = Instantiate (obstacles, new Vector3(i, j, 0), Quaternion.identity);
                 currObs.transform.parent = car.transform;
             }
         }
